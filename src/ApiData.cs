@@ -375,7 +375,7 @@ namespace Belrelio.PowerEasy.API
         public void RollbackUser(int index)      
         {      
             index--;      
-            while(index>0)      
+            while(index>=0)      
             {      
                 SetNodeText("action", "delete");      
 			    
@@ -386,6 +386,7 @@ namespace Belrelio.PowerEasy.API
                 Stream newStream = myRequest.GetRequestStream();      
                 newStream.Write(oByteArray, 0, oByteArray.Length);      
                 newStream.Close();      
+                myRequest.GetResponse().Close();      
                 index--;      
             }      
         }      
@@ -436,7 +437,7 @@ namespace Belrelio.PowerEasy.API
                         m_ErrMsg = "用户服务目前不可用"+ex.Message.ToString (CultureInfo.CurrentCulture);      
                     }    //end of reponse      
                 }      
-                if(m_FoundErr &&i>0)      
+                if(m_FoundErr)      
                 {      
                     RollbackUser(i);      
                     return;      
