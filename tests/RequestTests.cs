@@ -1,0 +1,168 @@
+using System;
+using System.IO;
+using System.Threading;
+using System.Web;
+using Belrelio.PowerEasy.API;
+using Xunit;
+
+namespace Backend.Tests
+{
+    public class RequestTests
+    {
+        public RequestTests()
+        {
+            StandIns.Context();
+        }
+
+        static string NewName()
+        {
+            return "u" + Guid.NewGuid().ToString("N").Substring(0, 10);
+        }
+
+        static string Register(string name, string email = "")
+        {
+            return Request.RegUser(name, "pw", "q", "a", email, "True Name", "1", "2000-01-01", "", "", "", "", "", "", "", "", "");
+        }
+
+        // the action posted through ApiData to one peer only; true when that peer accepts it
+        static bool At(int peer, string action, string name)
+        {
+            ApiData data = new ApiData();
+            data.Urls = new[] { StandIns.Urls[peer] };
+            data.SpeItems[ApiData.Action, 1] = action;
+            data.SpeItems[ApiData.UserName, 1] = name;
+            data.PrepareXml(true);
+            data.SendPost();
+            return !data.FoundErr;
+        }
+
+        [Fact]
+        public void RegUserRegistersAtEveryPeerAndCarriesARefusalBack()
+        {
+            string name = NewName();
+            Assert.Equal("true", Register(name));
+            Assert.False(At(0, "checkname", name));
+            Assert.False(At(1, "checkname", name));
+            Assert.Equal("user " + name + " exists", Register(name));
+            Assert.False(At(0, "checkname", name));
+        }
+
+        [Fact]
+        public void UpdateUserChangesThePassword()
+        {
+            string name = NewName();
+            Register(name);
+            Assert.Equal("true", Request.UpdateUser(name, "new", "", "", "", "", "Male", "", "", "", "", "", "", "", ""));
+            Assert.Equal("true", Request.LogOn(name, "new", "1"));
+            Assert.Equal("password is wrong", Request.LogOn(name, "pw", "1"));
+        }
+
+        [Fact]
+        public void DeleteUsersDeletesAndRefusesAnEmptyName()
+        {
+            string name = NewName();
+            Register(name);
+            Assert.Equal("true", Request.DeleteUsers(name));
+            Assert.True(Request.CheckName(name, ""));
+            Assert.Equal("user " + name + " does not exist", Request.DeleteUsers(name));
+            Assert.Equal("false", Request.DeleteUsers("''"));
+        }
+
+        [Fact]
+        public void LockUserLocksAndUnlocksTheLogOn()
+        {
+            string name = NewName();
+            Register(name);
+            Assert.True(Request.LockUser(name, 1));
+            Assert.Equal("user " + name + " is locked", Request.LogOn(name, "pw", "1"));
+            Assert.True(Request.LockUser(name, 0));
+            Assert.Equal("true", Request.LogOn(name, "pw", "1"));
+        }
+
+        [Fact]
+        public void CheckNameAndCheckEmailFindTakenOnes()
+        {
+            string name = NewName();
+            Assert.True(Request.CheckName(name, ""));
+            Register(name, name + "@example.org");
+            Assert.False(Request.CheckName(name, ""));
+            Assert.False(Request.CheckEmail(NewName(), name + "@example.org"));
+            Assert.True(Request.CheckEmail(name, name + "@example.org"));
+            Assert.True(Request.CheckEmail(NewName(), "other@example.org"));
+        }
+
+        [Fact]
+        public void LogOnChecksNameAndPassword()
+        {
+            string name = NewName();
+            Assert.Equal("用户名不能为空", Request.LogOn("", "pw", "1"));
+            Assert.Equal("user " + name + " does not exist", Request.LogOn(name, "pw", "1"));
+            Register(name);
+            Assert.Equal("true", Request.LogOn(name, "pw", "1"));
+        }
+
+        [Fact]
+        public void RegLogOnAndLogOffGiveAScriptForEveryPeer()
+        {
+            string syskey = Common.MD5GB2312("张三" + new ApiData().ApiKey).Substring(8, 16);
+            string tags = Request.RegLogOn("张三", "pw", "");
+            StringWriter page = StandIns.Context();
+            Request.LogOff("张三");
+            foreach (string url in StandIns.Urls)
+            {
+                Assert.Contains("src=\"" + url + "?syskey=" + syskey + "&username=%d5%c5%c8%fd&password="
+                    + Common.MD5GB2312("pw") + "&savecookie=1\"", tags);
+                Assert.Contains("src=\"" + url + "?syskey=" + syskey + "&username=%d5%c5%c8%fd\"", page.ToString());
+            }
+        }
+
+        [Fact]
+        public void ARefusalAtALaterPeerIsRolledBackAtTheEarlierOnes()
+        {
+            string name = NewName();
+            Assert.True(At(1, "reguser", name));
+            Assert.Equal("user " + name + " exists", Register(name));
+            Assert.True(At(0, "checkname", name));
+        }
+
+        static void End(Action write)
+        {
+            try
+            {
+                write();
+            }
+            catch (ThreadAbortException)
+            {
+                Thread.ResetAbort();
+            }
+        }
+
+        [Fact]
+        public void AnswersAPeersRequest()
+        {
+            ApiData request = new ApiData();
+            request.SpeItems[ApiData.Action, 1] = "checkname";
+            request.SpeItems[ApiData.UserName, 1] = "bob";
+            request.SpeItems[ApiData.Appid, 1] = "peer";
+            request.PrepareXml(true);
+
+            Assert.True(ApiData.IsAPiEnable());
+            StringWriter page = StandIns.Context();
+            ApiData answer = new ApiData();
+            answer.MyXmlDoc.LoadXml(request.MyXmlDoc.InnerXml);
+            answer.PrepareData(true);
+            Assert.Equal("bob", answer.SpeItems[ApiData.UserName, 1]);
+            answer.PrepareXml(false);
+            End(answer.WriteXml);
+            Assert.Contains("<root><appid>peer</appid><status>0</status>", page.ToString());
+
+            page = StandIns.Context();
+            answer.ErrMsg = "refused";
+            End(answer.WriteErrXml);
+            Assert.Contains("<status>1</status><body><message>refused</message>", page.ToString());
+            page = StandIns.Context();
+            End(answer.WriteJs);
+            Assert.Equal("document.write('refused');", page.ToString());
+        }
+    }
+}

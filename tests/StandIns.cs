@@ -1,0 +1,38 @@
+using System;
+using System.Configuration;
+using System.IO;
+using System.Runtime.CompilerServices;
+using System.Web;
+using Belrelio.PowerEasy.API;
+using Stubs;
+
+namespace Backend.Tests
+{
+    // starts, once, a peer stand-in for each URL of the shipped API settings and the SQL Server stand-in
+    static class StandIns
+    {
+        public static readonly string[] Urls;
+        public static readonly string ConnectionString;
+
+        static StandIns()
+        {
+            // Users and the tests read the connection string from App.config before System.Web takes over the configuration
+            RuntimeHelpers.RunClassConstructor(typeof(Users).TypeHandle);
+            ConnectionString = ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString;
+            AppDomain.CurrentDomain.SetData(".appVPath", "/");
+            ApiData settings = new ApiData();
+            Urls = settings.Urls;
+            foreach (string url in Urls)
+                new Peer(url, settings.ApiKey);
+            new TdsServer(14330, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "qp_username.sql"));
+        }
+
+        // a current request whose response is written into the returned writer
+        public static StringWriter Context()
+        {
+            StringWriter writer = new StringWriter();
+            HttpContext.Current = new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(writer));
+            return writer;
+        }
+    }
+}
