@@ -1,0 +1,1 @@
+INSERT INTO qp_username (username, realname) VALUES ('zhangsan', '张三');
