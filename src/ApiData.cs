@@ -307,14 +307,14 @@ namespace Belrelio.PowerEasy.API
             {      
                 if(vIsQuest)
                 {
-                    if(I !=Status ||I !=Message)
+                    if(I !=Status &&I !=Message)
                     {
                         m_sPE_Items[I, 1] =GetNodeText (m_sPE_Items[I, 0]);
                     }
                 }
                 else
                 {
-                    if(I !=Syskey || I !=UserName || I !=Password)
+                    if(I !=Syskey && I !=UserName && I !=Password)
                     {
                         m_sPE_Items[I, 1] =GetNodeText (m_sPE_Items[I, 0]);
                     }
@@ -353,14 +353,14 @@ namespace Belrelio.PowerEasy.API
             {      
 		        if(vIsQuest)      
                 {      
-                    if(I !=Status ||I !=Message)      
+                    if(I !=Status &&I !=Message)      
                     {      
                         SetNodeText(m_sPE_Items[I, 0], m_sPE_Items[I, 1]);      
                     }      
                 }      
                 else      
                 {      
-                    if(I !=Action || I !=Syskey || I !=UserName)      
+                    if(I !=Action && I !=Syskey && I !=UserName)      
                     {      
                         SetNodeText(m_sPE_Items[I, 0], m_sPE_Items[I, 1]);      
                     }      

@@ -93,7 +93,7 @@ namespace Belrelio.PowerEasy.API
             ApiData Myxml = new ApiData();
             Myxml.SpeItems[1, 1] = "lock";
             Myxml.SpeItems[5, 1] = userName;
-            Myxml.SpeItems[3, 1] = userstatus.ToString(System.Globalization.CultureInfo.CurrentCulture);
+            Myxml.SpeItems[28, 1] = userstatus.ToString(System.Globalization.CultureInfo.CurrentCulture);
             Myxml.SpeItems[2, 1] = Common.MD5GB2312(userName + Myxml.ApiKey).Substring(8,16);
 
             Myxml.PrepareXml(true);

@@ -90,7 +90,7 @@ namespace Stubs
                         users.Remove(name);
                         return null;
                     case "lock":
-                        user.Status = Text(root, "status");
+                        user.Status = Text(root, "userstatus");
                         return null;
                     case "login":
                         if (user.Status != "0")

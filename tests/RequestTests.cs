@@ -151,6 +151,9 @@ namespace Backend.Tests
             answer.MyXmlDoc.LoadXml(request.MyXmlDoc.InnerXml);
             answer.PrepareData(true);
             Assert.Equal("bob", answer.SpeItems[ApiData.UserName, 1]);
+            Assert.Equal("", request.GetNodeText("status"));
+            Assert.Equal("0", answer.SpeItems[ApiData.Status, 1]);
+            Assert.Equal("操作已成功完成！", answer.SpeItems[ApiData.Message, 1]);
             answer.PrepareXml(false);
             End(answer.WriteXml);
             Assert.Contains("<root><appid>peer</appid><status>0</status>", page.ToString());
@@ -162,6 +165,12 @@ namespace Backend.Tests
             page = StandIns.Context();
             End(answer.WriteJs);
             Assert.Equal("document.write('refused');", page.ToString());
+
+            // reading a peer's answer keeps the name that was sent
+            answer.MyXmlDoc.LoadXml("<root><status>1</status></root>");
+            answer.PrepareData(false);
+            Assert.Equal("bob", answer.SpeItems[ApiData.UserName, 1]);
+            Assert.Equal("1", answer.SpeItems[ApiData.Status, 1]);
         }
     }
 }
