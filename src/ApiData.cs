@@ -467,7 +467,7 @@ namespace Belrelio.PowerEasy.API
             HttpContext.Current .Response .ContentEncoding=Encoding .GetEncoding ("gb2312");       
             HttpContext.Current .Response .ContentType="text/xml; charset=gb2312";      
             HttpContext.Current.Response.Write("<?xml version=\"1.0\" encoding=\"gb2312\"?>");      
-            HttpContext.Current.Response.Write("<root><appid>powereasy</appid><status>1</status><body><message>" +m_ErrMsg + "</message></body></root>");      
+            HttpContext.Current.Response.Write("<root><appid>powereasy</appid><status>1</status><body><message>" +System.Security.SecurityElement.Escape(m_ErrMsg) + "</message></body></root>");      
             HttpContext.Current .Response.End();       
         }      
 
@@ -483,7 +483,7 @@ namespace Belrelio.PowerEasy.API
             HttpContext.Current .Response .ContentEncoding=Encoding .GetEncoding ("gb2312");       
             HttpContext.Current .Response .ContentType="text/xml; charset=gb2312";      
             HttpContext.Current.Response.Write("document.write('");      
-            HttpContext.Current.Response.Write(m_ErrMsg);      
+            HttpContext.Current.Response.Write(HttpUtility.JavaScriptStringEncode(m_ErrMsg));      
             HttpContext.Current.Response.Write("');");      
             HttpContext.Current .Response.End();       
         }      

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Threading;
+using System.Xml;
 using Belrelio.PowerEasy.API;
 using Xunit;
 
@@ -159,12 +160,14 @@ namespace Backend.Tests
             Assert.Contains("<root><appid>peer</appid><status>0</status>", page.ToString());
 
             page = StandIns.Context();
-            answer.ErrMsg = "refused";
+            answer.ErrMsg = "bob's <name> & mail";
             End(answer.WriteErrXml);
-            Assert.Contains("<status>1</status><body><message>refused</message>", page.ToString());
+            XmlDocument error = new XmlDocument();
+            error.LoadXml(page.ToString());
+            Assert.Equal("bob's <name> & mail", error.SelectSingleNode("root/body/message").InnerText);
             page = StandIns.Context();
             End(answer.WriteJs);
-            Assert.Equal("document.write('refused');", page.ToString());
+            Assert.StartsWith("document.write('bob\\u0027s \\u003cname\\u003e", page.ToString());
 
             // reading a peer's answer keeps the name that was sent
             answer.MyXmlDoc.LoadXml("<root><status>1</status></root>");
