@@ -413,15 +413,16 @@ namespace Belrelio.PowerEasy.API
                     myRequest.Credentials =CredentialCache.DefaultCredentials;      
                     myRequest.Timeout =int.Parse (m_API_Timeout,CultureInfo.CurrentCulture);      
                     Byte[] oByteArray = Encoding.Default.GetBytes(m_sMyXmlDoc.InnerXml);      
-                    using (Stream newStream = myRequest.GetRequestStream())      
-                    {      
-                            newStream.Write(oByteArray, 0, oByteArray.Length);      
-                    }      
-                    // 处理请求返回值      
-                    WebResponse myResponse = myRequest.GetResponse();      
-                    string outputString =new StreamReader(myResponse.GetResponseStream(),Encoding.GetEncoding("gb2312")).ReadToEnd();      
                     try      
                     {      
+                        using (Stream newStream = myRequest.GetRequestStream())      
+                        {      
+                                newStream.Write(oByteArray, 0, oByteArray.Length);      
+                        }      
+                        // 处理请求返回值      
+                        WebResponse myResponse = myRequest.GetResponse();      
+                        string outputString =new StreamReader(myResponse.GetResponseStream(),Encoding.GetEncoding("gb2312")).ReadToEnd();      
+                        myResponse.Close();
                         responseDoc.LoadXml(outputString);      
                         string returnStatus =responseDoc.DocumentElement.SelectSingleNode("status").InnerText;      
                         string returnMessage =responseDoc.DocumentElement.SelectSingleNode("body/message").InnerText;      
@@ -439,7 +440,8 @@ namespace Belrelio.PowerEasy.API
                 }      
                 if(m_FoundErr)      
                 {      
-                    RollbackUser(i);      
+                    if(GetNodeText("action") =="reguser")
+                        RollbackUser(i);      
                     return;      
                 }      
             }      

@@ -123,6 +123,23 @@ namespace Backend.Tests
             Assert.True(At(1, "reguser", name));
             Assert.Equal("user " + name + " exists", Register(name));
             Assert.True(At(0, "checkname", name));
+
+            // a refusal at the first peer stops there; only a registration is undone by deleting
+            Assert.True(At(0, "reguser", name = NewName()));
+            Assert.Equal("user " + name + " exists", Register(name));
+            Assert.True(At(1, "checkname", name));
+            Assert.Equal("user " + name + " does not exist", Request.LogOn(name, "", "1"));
+            Assert.False(At(0, "checkname", name));
+
+            // a peer that is down is a refusal too
+            ApiData data = new ApiData();
+            data.Urls = new[] { StandIns.Urls[0], "http://127.0.0.1:18083/api/" };
+            data.SpeItems[ApiData.Action, 1] = "reguser";
+            data.SpeItems[ApiData.UserName, 1] = name = NewName();
+            data.PrepareXml(true);
+            data.SendPost();
+            Assert.StartsWith("用户服务目前不可用", data.ErrMsg);
+            Assert.True(At(0, "checkname", name));
         }
 
         static void End(Action write)
