@@ -8,7 +8,7 @@ namespace Belrelio.PowerEasy.API
     public class Users
     {
         //把数据放于一个类的方法封装起来，防止到处都是建立连接的语句
-        static SqlDbAccess dbo = new SqlDbAccess();
+        static SqlDbAccess dbo { get { return new SqlDbAccess(); } }
 
        
 

@@ -1,7 +1,6 @@
 using System;
 using System.Configuration;
 using System.IO;
-using System.Runtime.CompilerServices;
 using System.Web;
 using Belrelio.PowerEasy.API;
 using Stubs;
@@ -16,10 +15,12 @@ namespace Backend.Tests
 
         static StandIns()
         {
-            // Users and the tests read the connection string from App.config before System.Web takes over the configuration
-            RuntimeHelpers.RunClassConstructor(typeof(Users).TypeHandle);
             ConnectionString = ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString;
+            // once a request exists, System.Web reads the configuration as Mono's hosts have it read: from web.config
+            // (App.config, copied) in this folder, the application's root
             AppDomain.CurrentDomain.SetData(".appVPath", "/");
+            AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
+            AppDomain.CurrentDomain.SetData(".:!MonoAspNetHostedApp!:.", "yes");
             ApiData settings = new ApiData();
             Urls = settings.Urls;
             foreach (string url in Urls)

@@ -1,4 +1,6 @@
+using System;
 using System.Data.SqlClient;
+using System.Threading;
 using System.Web;
 using System.Web.SessionState;
 using System.Web.UI;
@@ -33,6 +35,26 @@ namespace Backend.Tests
             Assert.True(Users.CheckName("lisi"));
             Assert.False(Users.CheckName("wangwu"));
             Assert.False(Users.CheckName(""));
+
+            // requests at the same time each get their own connection
+            Exception failure = null;
+            Thread[] threads = new Thread[8];
+            for (int i = 0; i < threads.Length; i++)
+                (threads[i] = new Thread(() =>
+                {
+                    try
+                    {
+                        for (int j = 0; j < 20; j++)
+                            Assert.True(Users.CheckName("lisi"));
+                    }
+                    catch (Exception e)
+                    {
+                        failure = e;
+                    }
+                })).Start();
+            foreach (Thread thread in threads)
+                thread.Join();
+            Assert.Null(failure);
         }
 
         [Fact]
