@@ -64,6 +64,7 @@ namespace Belrelio.PowerEasy.API{
 			}
 			catch
 			{
+				Close();
 				return false ;
 			}
 		}
@@ -104,6 +105,7 @@ namespace Belrelio.PowerEasy.API{
 			}
 			catch
 			{
+				Close();
 				id = 0;
 				return false ;
 			}			
@@ -120,10 +122,16 @@ namespace Belrelio.PowerEasy.API{
 			DataSet myDataSet =new DataSet();			
 			SqlCommand cmd=CreateCommand(sqlStr);
 			SqlDataAdapter da = new SqlDataAdapter(cmd);
-			da.Fill(myDataSet);
-			cmd.Dispose();
-			Close(); //关闭联接
-			da.Dispose();
+			try
+			{
+				da.Fill(myDataSet);
+			}
+			finally
+			{
+				cmd.Dispose();
+				Close(); //关闭联接
+				da.Dispose();
+			}
 			return myDataSet;
 		}
 
@@ -140,10 +148,16 @@ namespace Belrelio.PowerEasy.API{
 			if (parameters != null)
 				cmd.Parameters.AddRange(parameters);
 			SqlDataAdapter da = new SqlDataAdapter(cmd);
-			da.Fill(myDataSet);
-			cmd.Dispose();
-			Close(); //关闭联接
-			da.Dispose();
+			try
+			{
+				da.Fill(myDataSet);
+			}
+			finally
+			{
+				cmd.Dispose();
+				Close(); //关闭联接
+				da.Dispose();
+			}
 			return myDataSet;
 		}
  
