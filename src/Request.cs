@@ -16,10 +16,10 @@ namespace Belrelio.PowerEasy.API
         public static bool CheckEmail(string userName, string email)
         {
             ApiData Myxml = new ApiData();
-            Myxml.SpeItems[1, 1] = "checkemail";
-            Myxml.SpeItems[5, 1] = userName;
-            Myxml.SpeItems[7, 1] = email;
-            Myxml.SpeItems[2, 1] = Common.MD5GB2312(userName + Myxml.ApiKey).Substring(8,16);
+            Myxml.SpeItems[ApiData.Action, 1] = "checkemail";
+            Myxml.SpeItems[ApiData.UserName, 1] = userName;
+            Myxml.SpeItems[ApiData.Email, 1] = email;
+            Myxml.SpeItems[ApiData.Syskey, 1] = Common.MD5GB2312(userName + Myxml.ApiKey).Substring(8,16);
 
             Myxml.PrepareXml(true);
             Myxml.SendPost();
@@ -40,10 +40,10 @@ namespace Belrelio.PowerEasy.API
         public static bool CheckName(string userName, string email)
         {
             ApiData Myxml = new ApiData();
-            Myxml.SpeItems[1, 1] = "checkname";
-            Myxml.SpeItems[5, 1] = userName;
-            Myxml.SpeItems[7, 1] = email;
-            Myxml.SpeItems[2, 1] = Common.MD5GB2312(userName + Myxml.ApiKey).Substring(8,16);
+            Myxml.SpeItems[ApiData.Action, 1] = "checkname";
+            Myxml.SpeItems[ApiData.UserName, 1] = userName;
+            Myxml.SpeItems[ApiData.Email, 1] = email;
+            Myxml.SpeItems[ApiData.Syskey, 1] = Common.MD5GB2312(userName + Myxml.ApiKey).Substring(8,16);
 
             Myxml.PrepareXml(true);
             Myxml.SendPost();
@@ -69,9 +69,9 @@ namespace Belrelio.PowerEasy.API
             }
 		    
             ApiData Myxml = new ApiData();
-            Myxml.SpeItems[1, 1] = "delete";
-            Myxml.SpeItems[5, 1] = userName;
-            Myxml.SpeItems[2, 1] = Common.MD5GB2312(userName + Myxml.ApiKey).Substring(8,16);
+            Myxml.SpeItems[ApiData.Action, 1] = "delete";
+            Myxml.SpeItems[ApiData.UserName, 1] = userName;
+            Myxml.SpeItems[ApiData.Syskey, 1] = Common.MD5GB2312(userName + Myxml.ApiKey).Substring(8,16);
 
             Myxml.PrepareXml(true);
             Myxml.SendPost();
@@ -91,10 +91,10 @@ namespace Belrelio.PowerEasy.API
         public static bool LockUser(string userName, int userstatus)
         {
             ApiData Myxml = new ApiData();
-            Myxml.SpeItems[1, 1] = "lock";
-            Myxml.SpeItems[5, 1] = userName;
-            Myxml.SpeItems[28, 1] = userstatus.ToString(System.Globalization.CultureInfo.CurrentCulture);
-            Myxml.SpeItems[2, 1] = Common.MD5GB2312(userName + Myxml.ApiKey).Substring(8,16);
+            Myxml.SpeItems[ApiData.Action, 1] = "lock";
+            Myxml.SpeItems[ApiData.UserName, 1] = userName;
+            Myxml.SpeItems[ApiData.Userstatus, 1] = userstatus.ToString(System.Globalization.CultureInfo.CurrentCulture);
+            Myxml.SpeItems[ApiData.Syskey, 1] = Common.MD5GB2312(userName + Myxml.ApiKey).Substring(8,16);
 
             Myxml.PrepareXml(true);
             Myxml.SendPost();
@@ -112,12 +112,12 @@ namespace Belrelio.PowerEasy.API
         public static void LogOff(string userName)
         {
             ApiData Myxml = new ApiData ();
-            Myxml.SpeItems[5, 1] = userName;
-            Myxml.SpeItems[2, 1] = Common.MD5GB2312(userName + Myxml.ApiKey).Substring(8, 16);
+            Myxml.SpeItems[ApiData.UserName, 1] = userName;
+            Myxml.SpeItems[ApiData.Syskey, 1] = Common.MD5GB2312(userName + Myxml.ApiKey).Substring(8, 16);
             foreach (string url in Myxml.Urls)
             {
                 HttpContext .Current .Response .Write ("<script type=\"text/javascript\" language=\"JavaScript\" src=\""+
-                    url+"?syskey="+Myxml.SpeItems[2, 1]  +"&username="
+                    url+"?syskey="+Myxml.SpeItems[ApiData.Syskey, 1]  +"&username="
                     + HttpUtility.UrlEncode(
                     userName, System.Text.Encoding.GetEncoding("GB2312")) + "\"></script>");
             }
@@ -138,11 +138,11 @@ namespace Belrelio.PowerEasy.API
                 return "用户名不能为空";
             }
             ApiData Myxml = new ApiData();
-            Myxml.SpeItems[1, 1] = "login";
-            Myxml.SpeItems[5, 1] = userName;
-            Myxml.SpeItems[6, 1] = password;
-            Myxml.SpeItems[10, 1] = savecookie;
-            Myxml.SpeItems[2, 1] = Common.MD5GB2312(userName + Myxml.ApiKey).Substring(8,16);
+            Myxml.SpeItems[ApiData.Action, 1] = "login";
+            Myxml.SpeItems[ApiData.UserName, 1] = userName;
+            Myxml.SpeItems[ApiData.Password, 1] = password;
+            Myxml.SpeItems[ApiData.Savecookie, 1] = savecookie;
+            Myxml.SpeItems[ApiData.Syskey, 1] = Common.MD5GB2312(userName + Myxml.ApiKey).Substring(8,16);
 
             Myxml.PrepareXml(true);
             Myxml.SendPost();
@@ -164,9 +164,9 @@ namespace Belrelio.PowerEasy.API
         {
             ApiData Myxml = new ApiData();
             string strRes = "";
-            Myxml.SpeItems[5, 1] = userName;
-            Myxml.SpeItems[6, 1] = Common.MD5GB2312(password);
-            Myxml.SpeItems[2, 1] = Common.MD5GB2312(userName + Myxml.ApiKey).Substring(8, 16);
+            Myxml.SpeItems[ApiData.UserName, 1] = userName;
+            Myxml.SpeItems[ApiData.Password, 1] = Common.MD5GB2312(password);
+            Myxml.SpeItems[ApiData.Syskey, 1] = Common.MD5GB2312(userName + Myxml.ApiKey).Substring(8, 16);
             if (string.IsNullOrEmpty(loginday))
             {
                 loginday = "1";
@@ -174,10 +174,10 @@ namespace Belrelio.PowerEasy.API
             foreach (string t in Myxml.Urls)
             {
                 strRes = strRes + "<script type=\"text/javascript\" language=\"JavaScript\" src=\"" 
-                    + t + "?syskey=" + Myxml.SpeItems[2, 1] + "&username=" 
+                    + t + "?syskey=" + Myxml.SpeItems[ApiData.Syskey, 1] + "&username=" 
                     + HttpUtility.UrlEncode(
-                    Myxml.SpeItems[5, 1],
-                    System.Text.Encoding.GetEncoding("GB2312")) + "&password=" +Myxml.SpeItems[6, 1] 
+                    Myxml.SpeItems[ApiData.UserName, 1],
+                    System.Text.Encoding.GetEncoding("GB2312")) + "&password=" +Myxml.SpeItems[ApiData.Password, 1] 
                     + "&savecookie=" +loginday + "\"></script>";
             }
             return strRes;
@@ -214,28 +214,28 @@ namespace Belrelio.PowerEasy.API
                                     string zipCode, string homePage)
         {
             ApiData Myxml = new ApiData();
-            Myxml.SpeItems[1, 1] = "reguser";
-            Myxml.SpeItems[2, 1] = Common.MD5GB2312(name + Myxml.ApiKey).Substring(8,16);
-            Myxml.SpeItems[5, 1] = name;
-            Myxml.SpeItems[6, 1] = password;
-            Myxml.SpeItems[8, 1] = question;
-            Myxml.SpeItems[9, 1] = answer;
-            Myxml.SpeItems[7, 1] = email;
-            Myxml.SpeItems[28, 1] = "0";
-            Myxml.SpeItems[22, 1] = DateTime.Now.ToString();
-            Myxml.SpeItems[21, 1] = Common.GetIP();
-            Myxml.SpeItems[11, 1] = trueName;
-            Myxml.SpeItems[31, 1] = ApiData.ExchangeGender(sex).ToString(System.Globalization.CultureInfo.CurrentCulture);
-            Myxml.SpeItems[13, 1] = birthday;
-            Myxml.SpeItems[14, 1] = qq;
-            Myxml.SpeItems[15, 1] = msn;
-            Myxml.SpeItems[16, 1] = mobile;
-            Myxml.SpeItems[17, 1] = officePhone;
-            Myxml.SpeItems[29, 1] = province;
-            Myxml.SpeItems[30, 1] = city;
-            Myxml.SpeItems[18, 1] = address;
-            Myxml.SpeItems[19, 1] = zipCode;
-            Myxml.SpeItems[20, 1] = homePage;
+            Myxml.SpeItems[ApiData.Action, 1] = "reguser";
+            Myxml.SpeItems[ApiData.Syskey, 1] = Common.MD5GB2312(name + Myxml.ApiKey).Substring(8,16);
+            Myxml.SpeItems[ApiData.UserName, 1] = name;
+            Myxml.SpeItems[ApiData.Password, 1] = password;
+            Myxml.SpeItems[ApiData.Question, 1] = question;
+            Myxml.SpeItems[ApiData.Answer, 1] = answer;
+            Myxml.SpeItems[ApiData.Email, 1] = email;
+            Myxml.SpeItems[ApiData.Userstatus, 1] = "0";
+            Myxml.SpeItems[ApiData.Jointime, 1] = DateTime.Now.ToString();
+            Myxml.SpeItems[ApiData.Userip, 1] = Common.GetIP();
+            Myxml.SpeItems[ApiData.Truename, 1] = trueName;
+            Myxml.SpeItems[ApiData.Sex, 1] = ApiData.ExchangeGender(sex).ToString(System.Globalization.CultureInfo.CurrentCulture);
+            Myxml.SpeItems[ApiData.Birthday, 1] = birthday;
+            Myxml.SpeItems[ApiData.QQ, 1] = qq;
+            Myxml.SpeItems[ApiData.Msn, 1] = msn;
+            Myxml.SpeItems[ApiData.Mobile, 1] = mobile;
+            Myxml.SpeItems[ApiData.Telephone, 1] = officePhone;
+            Myxml.SpeItems[ApiData.Province, 1] = province;
+            Myxml.SpeItems[ApiData.City, 1] = city;
+            Myxml.SpeItems[ApiData.Address, 1] = address;
+            Myxml.SpeItems[ApiData.Zipcode, 1] = zipCode;
+            Myxml.SpeItems[ApiData.Homepage, 1] = homePage;
 
             Myxml.PrepareXml(true);
             Myxml.SendPost();
@@ -263,26 +263,26 @@ namespace Belrelio.PowerEasy.API
         {
 
             ApiData Myxml = new ApiData();
-            Myxml.SpeItems[1, 1] = "update";
-            Myxml.SpeItems[2, 1] = Common.MD5GB2312(userName + Myxml.ApiKey).Substring(8,16);
-            Myxml.SpeItems[5, 1] = userName;
-            Myxml.SpeItems[6, 1] = password;
-            Myxml.SpeItems[8, 1] = question;
-            Myxml.SpeItems[9, 1] = answer;
-            Myxml.SpeItems[7, 1] = email;
-            Myxml.SpeItems[28, 1] = "0";
-            Myxml.SpeItems[22, 1] = DateTime.Now.ToString();
-            Myxml.SpeItems[21, 1] = Common.GetIP();
-            Myxml.SpeItems[11, 1] = truename;
-            Myxml.SpeItems[12, 1] = ApiData.GenderToDV(sex).ToString(System.Globalization.CultureInfo.CurrentCulture);
-            Myxml.SpeItems[13, 1] = birthday;
-            Myxml.SpeItems[14, 1] = qq;
-            Myxml.SpeItems[15, 1] = msn;
-            Myxml.SpeItems[16, 1] = mobile;
-            Myxml.SpeItems[17, 1] = telephone;
-            Myxml.SpeItems[18, 1] = address;
-            Myxml.SpeItems[19, 1] = zipcode;
-            Myxml.SpeItems[20, 1] = homepage;
+            Myxml.SpeItems[ApiData.Action, 1] = "update";
+            Myxml.SpeItems[ApiData.Syskey, 1] = Common.MD5GB2312(userName + Myxml.ApiKey).Substring(8,16);
+            Myxml.SpeItems[ApiData.UserName, 1] = userName;
+            Myxml.SpeItems[ApiData.Password, 1] = password;
+            Myxml.SpeItems[ApiData.Question, 1] = question;
+            Myxml.SpeItems[ApiData.Answer, 1] = answer;
+            Myxml.SpeItems[ApiData.Email, 1] = email;
+            Myxml.SpeItems[ApiData.Userstatus, 1] = "0";
+            Myxml.SpeItems[ApiData.Jointime, 1] = DateTime.Now.ToString();
+            Myxml.SpeItems[ApiData.Userip, 1] = Common.GetIP();
+            Myxml.SpeItems[ApiData.Truename, 1] = truename;
+            Myxml.SpeItems[ApiData.Gender, 1] = ApiData.GenderToDV(sex).ToString(System.Globalization.CultureInfo.CurrentCulture);
+            Myxml.SpeItems[ApiData.Birthday, 1] = birthday;
+            Myxml.SpeItems[ApiData.QQ, 1] = qq;
+            Myxml.SpeItems[ApiData.Msn, 1] = msn;
+            Myxml.SpeItems[ApiData.Mobile, 1] = mobile;
+            Myxml.SpeItems[ApiData.Telephone, 1] = telephone;
+            Myxml.SpeItems[ApiData.Address, 1] = address;
+            Myxml.SpeItems[ApiData.Zipcode, 1] = zipcode;
+            Myxml.SpeItems[ApiData.Homepage, 1] = homepage;
       
 
             Myxml.PrepareXml(true);
