@@ -171,10 +171,10 @@ namespace Belrelio.PowerEasy.API
             {
                 loginday = "1";
             }
-            foreach (string t in Myxml.Urls)
+            foreach (string url in Myxml.Urls)
             {
                 strRes = strRes + "<script type=\"text/javascript\" language=\"JavaScript\" src=\"" 
-                    + t + "?syskey=" + Myxml.SpeItems[ApiData.Syskey, 1] + "&username=" 
+                    + url + "?syskey=" + Myxml.SpeItems[ApiData.Syskey, 1] + "&username=" 
                     + HttpUtility.UrlEncode(
                     Myxml.SpeItems[ApiData.UserName, 1],
                     System.Text.Encoding.GetEncoding("GB2312")) + "&password=" +Myxml.SpeItems[ApiData.Password, 1] 
