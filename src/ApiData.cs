@@ -230,10 +230,9 @@ namespace Belrelio.PowerEasy.API
         {
             XmlDocument     m_sApiConfigXML;       
             m_sApiConfigXML = new XmlDocument();      
-            string ApiConfiFile =Common .ConfigAPIFile ;      
             try      
             {
-                m_sApiConfigXML .Load (ApiConfiFile );   
+                m_sApiConfigXML .Load (Common .ConfigAPIFile );   
  
             }      
             catch(XmlException Excep)      
